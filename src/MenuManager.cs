@@ -240,7 +240,7 @@ public class MenuManager : MonoBehaviour {
 		if (passiveEarnings) {
 			soundManager.RandomizeSfx(coins);
 			UniRate.Instance.LogEvent(true);
-			GameManager.EarningsInfo info = gameManager.getPassiveEarnings(false);
+			GameManager.EarningsInfo info = gameManager.getPassiveEarnings(gameManager.weDidNotHavePassiveEarnings());
 			moneyButton.SetActive(false);
 			GameObject.Find("CoinEnsemble").SetActive(false);
 			theMoneyText = GameObject.Find("TheMoneyText").GetComponent<Text>();

@@ -73,7 +73,7 @@ public class MenuTests : GameTest {
 		server.Start();
 		Task.Run(() => {
 			using (TcpClient client = server.AcceptTcpClient()) {
-				client.GetStream().Read(new byte[4096], 0, 4096);
+				client.GetStream().ReadAtLeast(new byte[4096], 1);
 				string body = DateTime.UtcNow.AddHours(60).ToString("o");
 				byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + body.Length + "\r\nConnection: close\r\n\r\n" + body);
 				client.GetStream().Write(reply, 0, reply.Length);

@@ -99,11 +99,8 @@ public static class Scenes {
 		manager.endgameBestIcon = new Sprite("best icon");
 		manager.endgamePresentIcon = new Sprite("present icon");
 
-		GameObject opponent = World.Prefab("Opponent");
-		opponent.tag = "Opponent";
-		opponent.AddComponent<Animation>();
+		GameObject opponent = Opponent(World.Prefab("Opponent"));
 		opponent.AddComponent<HostilePlayer>();
-		Box(opponent, false, 1, 1);
 		manager.hostilePlayers = new GameObject[] { opponent };
 
 		GameObject runner = Make("Runner", null, -1.6f, -5);
@@ -161,17 +158,17 @@ public static class Scenes {
 			Hint(5, "Opponents try to tackle you. Each one costs you a power.", string.Empty, null).destroy = false;
 			Hint(15, "Tap in the right half of the screen to switch sides.", "ShowRightTapper", rightTapper);
 			Hint(30, "Well done! Now run as far as you can.", "HideRightTapper", null);
-			GameObject runnerAhead = Make("ForwardRunner", null, 1.6f, 50);
-			runnerAhead.tag = "Opponent";
-			runnerAhead.AddComponent<Animation>();
-			runnerAhead.AddComponent<ForwardRunner>();
-			Box(runnerAhead, false, 1, 1);
-			GameObject twist = Make("ForwardRunnerWithATwist", null, 1.6f, 70);
-			twist.tag = "Opponent";
-			twist.AddComponent<Animation>();
-			twist.AddComponent<ForwardRunnerWithATwist>();
-			Box(twist, false, 1, 1);
+			Opponent(Make("ForwardRunner", null, 1.6f, 50)).AddComponent<ForwardRunner>();
+			Opponent(Make("ForwardRunnerWithATwist", null, 1.6f, 70)).AddComponent<ForwardRunnerWithATwist>();
 		}
+	}
+
+	/// <summary>What every opponent has: the tag PlayerController knows it by, its animations and its body.</summary>
+	static GameObject Opponent(GameObject g) {
+		g.tag = "Opponent";
+		g.AddComponent<Animation>();
+		Box(g, false, 1, 1);
+		return g;
 	}
 
 	static void Tile(GameObject root, int repeat, GameObject changeTile) {

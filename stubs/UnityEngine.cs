@@ -235,7 +235,8 @@ namespace UnityEngine {
 		}
 
 		internal static void Destroy(Object obj, float t) {
-			if (obj is GameObject g && !g.destroyed)
+			// HostilePlayer asks again every frame; the first request stands, as in Unity.
+			if (obj is GameObject g && !g.destroyed && !destroys.Any(p => p.obj == g))
 				destroys.Add(new Pending { due = Time.time + t, obj = g });
 		}
 
@@ -247,7 +248,6 @@ namespace UnityEngine {
 
 		static void Resume(Pending p) {
 			p.frame = frame;
-			p.www = null;
 			bool more;
 			try {
 				more = p.routine.MoveNext();

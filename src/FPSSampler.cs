@@ -13,12 +13,13 @@ public class FPSSampler : MonoBehaviour {
 		
 		if(done) return;
 
+		if (i == 0) deltaTime = Time.deltaTime;
 		deltaTime += (Time.deltaTime - deltaTime) * 0.1f;
 		fpsSum += 1.0f / deltaTime;
 
-		// Post-increment compares before adding, so this fires once, on the frame where i equals
-		// sampleCount; done then stops all sampling.
-		if(i++ == sampleCount)
+		// Pre-increment counts this frame's sample first, so this fires once, when sampleCount
+		// samples are summed; done then stops all sampling.
+		if(++i == sampleCount)
 		{
 			long fpsAvg = (long)(fpsSum/sampleCount);
 			if(Debug.isDebugBuild)

@@ -25,7 +25,7 @@ public class ForwardRunner : MonoBehaviour {
 		if (tackled == true) return;
 		
 		if (Vector3.Distance (transform.position, target.position) < activationDist) {
-			transform.LookAt(forward);
+			transform.LookAt(transform.position + forward);
 					
 			// Moves along -z at moveSpeed units per second, independent of frame rate.
 			transform.position += forward * moveSpeed * Time.deltaTime;

@@ -341,6 +341,7 @@ public class MenuManager : MonoBehaviour {
 	}
 
 	void OnDisable() {
+		gameManager.OnTapjoyConnected -= TriggerLoadingOfferwall;
 		TJPlacement.OnContentReady -= HandlePlacementContentReady;
 		TJPlacement.OnContentShow -= HandlePlacementContentShow;
 		TJPlacement.OnContentDismiss -= HandlePlacementContentDismiss;

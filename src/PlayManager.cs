@@ -122,9 +122,9 @@ public class PlayManager : MonoBehaviour {
 		tdAnimator.Play("initial");
 		soundManager.PlaySingle(chaching);
 		touchdowns++;
-		// Each touchdown raises the enemy density to 1 + 0.5 per touchdown, capped at 5. Example:
-		// 3 touchdowns give 2.5.
-		density = 1f + 0.5f * touchdowns;
+		// Each touchdown raises the enemy density to at least 1 + 0.5 per touchdown, capped at 5;
+		// a density already built up by the tiles stays. Example: 3 touchdowns give at least 2.5.
+		density = Mathf.Max(density, 1f + 0.5f * touchdowns);
 		if (density > 5) density = 5;
 		Social.ReportProgress("ACHIEVEMENT_TOUCHDOWN_ID", 100.0f, (bool success) => {
 		});

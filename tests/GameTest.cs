@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using TapjoyUnity;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -27,8 +28,9 @@ public abstract class GameTest {
 	/// <summary>Starts the program afresh, as after a restart (the saved prefs stay), in the menu and then the scene.</summary>
 	protected void Start(string scene = "Menu") {
 		World.Reset();
-		// A static of GameManager's, which a new process would start at zero.
+		// A static of GameManager's, which a new process would start at zero, and Tapjoy, which it would find unconnected.
 		typeof(GameManager).GetField("_earnings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
+		typeof(Tapjoy).GetProperty("IsConnected").SetValue(null, false);
 		Load("Menu");
 		if (scene != "Menu") Load(scene);
 	}

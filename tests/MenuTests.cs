@@ -2,6 +2,7 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading.Tasks;
 using TapjoyUnity;
@@ -103,8 +104,11 @@ public class MenuTests : GameTest {
 	public void Offerwall_EarnShowsTheWall_AndArrivingMoneyShowsTheGold() {
 		PlayerPrefs.SetString("Vault", "0|200|" + DateTime.Now.Ticks + "|0");
 		Start();
+		// A menu left before Tapjoy connects takes its connect handler with it.
+		Load("Menu");
 		Tapjoy.Connect();
 		World.Run(0.1f);
+		Assert.Single(((Delegate) typeof(GameManager).GetField("OnTapjoyConnected", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game)).GetInvocationList());
 		Click("EarnButton");
 		Assert.Contains("Tapjoy: offerwall Earn shown", printed.ToString());
 		Assert.Equal("It can take a few minutes for your additional earnings to arrive.", Text("HintText"));

@@ -21,7 +21,7 @@ public class PlayTests : GameTest {
 	}
 
 	[Fact]
-	public void Field_EachTileLaysTheNext_RemovesTheOneBefore_AndSpawnsRisingNumbersOfOpponents() {
+	public void Field_EachTileLaysTheNext_RemovesTheOneBefore_AndSpawnsRisingNumbersOfOpponents_ThatATouchdownKeeps() {
 		Start("Play");
 		int[] spawned = { 1, 2, 2, 3, 3, 4, 4, 5, 5, 5 };
 		int opponents = 0;
@@ -38,6 +38,11 @@ public class PlayTests : GameTest {
 		RunTo(175);
 		RunTo(180);
 		Assert.Equal(2, World.Active().Count(g => g.name == "Field"));
+		// A touchdown keeps the numbers built up: the tile after it still brings five.
+		RunTo(195);
+		opponents = World.Active().Count(g => g.tag == "Opponent");
+		RunTo(200);
+		Assert.Equal(opponents + 5, World.Active().Count(g => g.tag == "Opponent"));
 	}
 
 	[Fact]

@@ -106,11 +106,11 @@ public class GameManager : MonoBehaviour {
 		return Mathf.RoundToInt (upgradeMultiplier * Mathf.Pow (speed + levelIncrement, upgradeExponent) / 100) * 100;
 	}
 
-	public int getFutureEarnings(int power, int speed)
+	public int getFutureEarnings(int powerIncrement, int speedIncrement)
 	{
 		// Adds the increments to the current level, so it is only meaningful before the stats
 		// change. Example: level 9, speed +1 gives 50 * 10 - 250 = 250.
-		return Mathf.RoundToInt(earningMultiplier * (getPlayerLevel () + speed + powerToSpeedRatio * power) + earningOffset);
+		return Mathf.RoundToInt(earningMultiplier * (getPlayerLevel () + speedIncrement + powerToSpeedRatio * powerIncrement) + earningOffset);
 	}
 
 

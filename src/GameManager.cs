@@ -161,9 +161,8 @@ public class GameManager : MonoBehaviour {
 		GameInfo gameInfo = new GameInfo();
 
 
-		// yards/50 is integer division: 120 yards gives (2 + 1) * 50 = 150; the cast and rounding
-		// leave the value unchanged.
-		gameInfo.yardEarnings = Mathf.RoundToInt ((float)(yards/50 + 1)) * 50;
+		// yards/50 is integer division: 120 yards gives (2 + 1) * 50 = 150.
+		gameInfo.yardEarnings = (yards/50 + 1) * 50;
 		gameInfo.touchDownEarnings = touchdowns * 50;
 		
 

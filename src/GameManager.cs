@@ -163,7 +163,7 @@ public class GameManager : MonoBehaviour {
 
 		// yards/50 is integer division: 120 yards gives (2 + 1) * 50 = 150.
 		gameInfo.yardEarnings = (yards/50 + 1) * 50;
-		gameInfo.touchDownEarnings = touchdowns * 50;
+		gameInfo.touchDownEarnings = touchdowns * touchDownBonus;
 		
 
 		if (yards > bestDistance) {

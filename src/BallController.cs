@@ -4,11 +4,6 @@ public class BallController : MonoBehaviour
 {
     private GameObject hand;
 
-    public BallController()
-    {
-
-    }
-
     // Use this for initialization
     void Start()
     {

@@ -320,7 +320,7 @@ public class MenuManager : MonoBehaviour {
 		while (true) {
 			Tapjoy.GetCurrencyBalance();
 			yield return new WaitForSeconds(3.5f);
-			if (tapjoyMoney) break;;
+			if (tapjoyMoney) break;
 		}
 	}
 
